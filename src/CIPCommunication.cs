@@ -182,8 +182,6 @@ namespace Zallavo.MCD.Communication
         {
             lock (taskMethodLock)
             {
-                // Unlike the FINS variant, res and targetResult are both written into the struct
-                // here.
                 InspectionGroupMemory[nodeIndex].ResultMemory.TRG_CurrStack = res;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetID = targetIdAry;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetResult = targetResult;

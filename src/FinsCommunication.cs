@@ -194,12 +194,11 @@ namespace Zallavo.MCD.Communication
         /// <param name="targetResult">检测结果</param>
         public void SetPlateResult(int nodeIndex, byte res, byte[] targetIdAry, byte targetResult)
         {
-            // The trigger byte is always written as 0x01 here; res and targetResult are not copied
-            // into the struct.
             lock (taskMethodLock)
             {
-                InspectionGroupMemory[nodeIndex].ResultMemory.TRG_CurrStack = 0x01;
+                InspectionGroupMemory[nodeIndex].ResultMemory.TRG_CurrStack = res;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetID = targetIdAry;
+                InspectionGroupMemory[nodeIndex].ResultMemory.TargetResult = targetResult;
                 // The reserve arrays are cleared before packing, so their bytes come from however
                 // StructToBytes treats a null array.
                 InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = null;
@@ -361,10 +360,9 @@ namespace Zallavo.MCD.Communication
                     InspectionGroupMemory[i].TrigMemory = (TrigFromPLC)Memcpy.ByteToStruct(buffer, typeof(TrigFromPLC));
                     if (InspectionGroupMemory[i].TrigMemory.TRG_CurrStack == 1)
                     {
-                        // Clears the trigger bit at word offset 75 from the trigger address before
-                        // raising the event, so the same trigger is not reported again on the next
-                        // pass.
-                        _baseFins.UpdateDataWriteBit((ushort)(addr + 75), 0x00, 0x00);
+                        // Clears bit 0 of the trigger word before raising the event, so the same
+                        // trigger is not reported again on the next pass.
+                        _baseFins.UpdateDataWriteBit(addr, 0x00, 0x00);
                         //对应产品当前堆垛触发分流事件
                         CurrStackTrig_Callback?.Invoke(null, new TargetInfoArgs(i, ReceiveFromPLCEvent.CurrStackTrig,
                             InspectionGroupMemory[i].TrigMemory.TargetID_CurrStack,

@@ -1,0 +1,101 @@
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Zallavo.MCD.Communication.Tests
+{
+    public class FinsCommunicationTests
+    {
+        private static CommunicationSetting Setting(CommunicationFormat format, int port)
+        {
+            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            setting.CommunicationFormat = format;
+            setting.PLCIP = "127.0.0.1";
+            setting.PLCPort = port;
+            setting.LocalIP = "127.0.0.1";
+            setting.LocalPort = 0;
+            return setting;
+        }
+
+        /// <summary>
+        /// A block as the controller holds it: byte 2k is the low byte of word k.
+        /// </summary>
+        private static ushort[] Words(byte[] block)
+        {
+            return Enumerable.Range(0, block.Length / 2).Select(k => (ushort)(block[2 * k] | (block[2 * k + 1] << 8))).ToArray();
+        }
+
+        [Theory]
+        [InlineData(CommunicationFormat.FinsUDP)]
+        [InlineData(CommunicationFormat.FinsTCP)]
+        public void TriggerIsReportedOnceAndAnswersLandAtTheSetAddresses(CommunicationFormat format)
+        {
+            using (FinsPlc.FinsPlc plc = new FinsPlc.FinsPlc(0))
+            {
+                CommunicationSetting setting = Setting(format, plc.Port);
+                ICommunication link = FinsCommunication.GetInstance(setting);
+                BlockingCollection<TargetInfoArgs> triggers = new BlockingCollection<TargetInfoArgs>();
+                BlockingCollection<TargetInfoArgs> valids = new BlockingCollection<TargetInfoArgs>();
+                link.CurrStackTrig_Callback += (s, e) => triggers.Add(e);
+                link.ValidTrig_Callback += (s, e) => valids.Add(e);
+                plc.WriteWords(2800, 0x0001);
+
+                Assert.True(link.Connect(setting.PLCIP, setting.PLCPort, setting.LocalIP, setting.LocalPort));
+                Assert.Equal(0, plc.ReadWords(2800, 1)[0]);
+                byte[] id = Encoding.ASCII.GetBytes("A123456789");
+                byte[] trig = new byte[12];
+                trig[0] = 1;
+                id.CopyTo(trig, 1);
+                plc.WriteWords(setting.FinsTrigAddrs[1].TrigAddr, Words(trig));
+
+                TargetInfoArgs args;
+                Assert.True(triggers.TryTake(out args, 3000));
+                Assert.Equal(1, args.FinsNodeIndex);
+                Assert.Equal("A123456789", args.TargetIDStr);
+                Assert.Equal(Words(new byte[] { 0, id[0] }), plc.ReadWords(2800, 1));
+                Assert.False(triggers.TryTake(out args, 300));
+
+                plc.WriteWords(setting.FinsTrigAddrs[0].ValidTrigAddr, 0x0001);
+                Assert.True(valids.TryTake(out args, 3000));
+                Assert.Equal(0, args.FinsNodeIndex);
+                plc.WriteWords(setting.FinsTrigAddrs[0].ValidTrigAddr, 0x0000);
+
+                link.SetPCStatus(1);
+                Assert.Equal(new ushort[] { 0x0001 }, plc.ReadWords(3000, 1));
+                link.SetTransportOK(1, 1);
+                Assert.Equal(new ushort[] { 0x0001 }, plc.ReadWords(2900, 1));
+                link.SetPlateResult(1, 1, id, 2);
+                byte[] result = new byte[12];
+                result[0] = 1;
+                id.CopyTo(result, 1);
+                result[11] = 2;
+                Assert.Equal(Words(result), plc.ReadWords(2910, 6));
+
+                link.Close();
+                Assert.True(SpinWait.SpinUntil(() => !link.Connected, 3000));
+            }
+        }
+
+        [Theory]
+        [InlineData(CommunicationFormat.FinsUDP)]
+        [InlineData(CommunicationFormat.FinsTCP)]
+        public void ConnectFailsWhereNothingAnswers(CommunicationFormat format)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            CommunicationSetting setting = Setting(format, port);
+
+            ICommunication link = FinsCommunication.GetInstance(setting);
+
+            Assert.False(link.Connect(setting.PLCIP, port, setting.LocalIP, setting.LocalPort));
+            Assert.False(link.Connected);
+        }
+    }
+}
