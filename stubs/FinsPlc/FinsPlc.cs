@@ -2,6 +2,7 @@
 // the FINS Memory Area Read (01 01) and Write (01 02) commands that UdpFins and TcpFins send, for DM
 // words (area 0x82) and DM bits (area 0x02), over UDP and FINS/TCP on 127.0.0.1.
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -93,16 +94,19 @@ namespace FinsPlc
             {
                 byte[] written = new byte[length - 18];
                 Array.Copy(frame, offset + 18, written, 0, written.Length);
+                string text;
                 if (bits)
                 {
                     WriteBits(address, bit, written);
+                    text = string.Format("{0}.{1:00} bits: {2}", address, bit, BitConverter.ToString(written).Replace("-", " "));
                 }
                 else
                 {
-                    WriteWords(address, BytesToWords(written));
+                    ushort[] words = BytesToWords(written);
+                    WriteWords(address, words);
+                    text = string.Format("{0}: {1}", address, string.Join(" ", words.Select(w => w.ToString("X4"))));
                 }
-                Written?.Invoke(string.Format("client writes DM {0}{1}: {2}", address, bits ? "." + bit.ToString("00") : "",
-                    BitConverter.ToString(written).Replace("-", bits ? " " : "")));
+                Written?.Invoke("client writes DM " + text);
             }
             else
             {
