@@ -7,6 +7,10 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
+// TcpFins waits 20 ms for each reply, so the tests run one at a time to keep the controller
+// stand-in's answers prompt on a small machine.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Zallavo.MCD.Communication.Tests
 {
     public class FinsCommunicationTests
