@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -13,7 +12,7 @@ namespace Zallavo.MCD.Communication.Tests
         [Fact]
         public void TriggerIsReportedOnceAndAnswersLandInTheNamedVariables()
         {
-            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(CommunicationSettingTests.NewFile());
             // The test plays the controller through the same component the link uses.
             NXCompolet plc = new NXCompolet();
             plc.WriteRawData("Valid1", new byte[2]);

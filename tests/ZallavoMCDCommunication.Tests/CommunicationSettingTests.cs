@@ -6,10 +6,12 @@ namespace Zallavo.MCD.Communication.Tests
 {
     public class CommunicationSettingTests
     {
-        private static string NewFile()
+        /// <summary>
+        /// A settings file path that does not exist yet.
+        /// </summary>
+        internal static string NewFile()
         {
-            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
-            return file;
+            return Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
         }
 
         [Fact]

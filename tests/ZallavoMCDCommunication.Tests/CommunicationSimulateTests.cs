@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,7 +11,7 @@ namespace Zallavo.MCD.Communication.Tests
         [Fact]
         public void OperatorWindowDrivesTheSimulatedLink()
         {
-            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(CommunicationSettingTests.NewFile());
             ICommunication link = null;
             WindowsFormsSynchronizationContext ui = null;
             ManualResetEventSlim ready = new ManualResetEventSlim();

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -17,7 +16,7 @@ namespace Zallavo.MCD.Communication.Tests
     {
         private static CommunicationSetting Setting(CommunicationFormat format, int port)
         {
-            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(CommunicationSettingTests.NewFile());
             setting.CommunicationFormat = format;
             setting.PLCIP = "127.0.0.1";
             setting.PLCPort = port;
