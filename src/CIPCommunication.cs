@@ -34,7 +34,7 @@ namespace Zallavo.MCD.Communication
         /// <summary>
         /// 循环控制接收线程的标志位
         /// </summary>
-        bool _recvLoop = false;
+        volatile bool _recvLoop = false;
 
         /// <summary>
         /// 相机触发数据的字节长度
@@ -185,10 +185,9 @@ namespace Zallavo.MCD.Communication
                 InspectionGroupMemory[nodeIndex].ResultMemory.TRG_CurrStack = res;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetID = targetIdAry;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetResult = targetResult;
-                // Reserve is cleared before packing, so its bytes depend on how StructToBytes
-                // treats a null array.
-                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = null;
-                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = null;
+                // The reserve arrays are cleared before packing, so the reserve bytes go out as zeros.
+                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = new byte[6];
+                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve1 = new byte[54];
 
 
                 byte[] dataBytes = Memcpy.StructToBytes(InspectionGroupMemory[nodeIndex].ResultMemory, _resultByteLen);
@@ -225,6 +224,12 @@ namespace Zallavo.MCD.Communication
         /// <returns>是否连接成功</returns>
         public bool Connect(string ipPLC, int portPLC, string ipLocal, int PortLocal)
         {
+            // A poll thread still ending after Close is awaited first, so it cannot deactivate the
+            // new link.
+            if (!_recvLoop && _recvThread != null)
+            {
+                _recvThread.Join();
+            }
             // Activating the component opens the link; the Connect arguments are ignored because
             // the peer and port were set in the constructor.
             _nxCompolet1.Active  = true;
@@ -274,6 +279,7 @@ namespace Zallavo.MCD.Communication
             {
                 _recvLoop = true;
                 _recvThread = new System.Threading.Thread(TcpRecvThread);
+                _recvThread.IsBackground = true;
                 _recvThread.Start();
             }
         }

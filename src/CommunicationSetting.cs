@@ -212,23 +212,22 @@ namespace Zallavo.MCD.Communication
             CommunicationSetting communicationSetting = null;
             try
             {
-                // Any read or parse failure is swallowed and treated as a missing file.
                 if (File.Exists(settingFile))
                 {
                     //读取本地xml配置
                     communicationSetting = (CommunicationSetting)SerializeXml<CommunicationSetting>.ReadXML(settingFile);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                // A file that exists but cannot be read is reported and left as it is.
+                throw new InvalidDataException("Cannot read the settings file " + settingFile, ex);
             }
 
             //本地没有配置则新建
             if (communicationSetting == null)
             {
-                // A new default file is written whenever none could be read, replacing an
-                // unreadable one.
+                // A new default file is written where there is none.
                 communicationSetting = new CommunicationSetting();
                 SerializeXml<CommunicationSetting>.WriteXML(communicationSetting, settingFile);
             }
@@ -305,9 +304,13 @@ namespace Zallavo.MCD.Communication
         /// <returns>复制实例</returns>
         public object Clone()
         {
-            // Shallow copy: strings and numbers are copied, but the address and tag arrays are
-            // shared with the original.
-            return this.MemberwiseClone();
+            // The address and tag entries are copied too, so edits to the copy leave the original.
+            CommunicationSetting clone = (CommunicationSetting)this.MemberwiseClone();
+            clone.FinsTrigAddrs = Array.ConvertAll(FinsTrigAddrs, a => new FinsCommunicationAddr { Name = a.Name, TrigAddr = a.TrigAddr,
+                ValidTrigAddr = a.ValidTrigAddr, TransportAddr = a.TransportAddr, ResultAddr = a.ResultAddr });
+            clone.CIPTrigTags = Array.ConvertAll(CIPTrigTags, t => new CIPCommunicationTag { Name = t.Name, TrigTag = t.TrigTag,
+                ValidTag = t.ValidTag, TransportTag = t.TransportTag, ResultTag = t.ResultTag, SoftStatusTag = t.SoftStatusTag });
+            return clone;
         }
         #endregion
     }

@@ -46,8 +46,7 @@ namespace Zallavo.MCD.Communication
 
         private void CommunicationSettingControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // A shallow copy, so the address and tag arrays are shared with the original and edits
-            // to them are not undone by Cancel.
+            // A copy with its own address and tag entries, so Cancel leaves the settings as they were.
             tempCommunicationSetting = (CommunicationSetting)CommunicationSetting.Clone();
             gridCommunicationSetting.DataContext = tempCommunicationSetting;
         }

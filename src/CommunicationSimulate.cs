@@ -221,6 +221,7 @@ namespace Zallavo.MCD.Communication
             {
                 _recvLoop = true;
                 _recvThread = new Thread(tcpRecvThread);
+                _recvThread.IsBackground = true;
                 _recvThread.Start();
             }
         }
@@ -265,17 +266,17 @@ namespace Zallavo.MCD.Communication
                         {
                             if (CurrStackCanTrig)
                             {
-                                // This adds to the same Reserve array for every node, so the
-                                // offsets add up. With a base byte of 5, nodes 0, 1 and 2 get 5, 6
-                                // and 8.
-                                _trigFromPLC.Reserve[6] = (byte)(_trigFromPLC.Reserve[6] + (byte)i);
-                                CurrStackTrig_Callback?.Invoke(null, new TargetInfoArgs(i, ReceiveFromPLCEvent.CurrStackTrig, array, _trigFromPLC.Reserve));
+                                // Each node gets its own copy of the extra info with its index
+                                // added to the base byte: with a base of 5, nodes 0, 1 and 2 get 5,
+                                // 6 and 7.
+                                byte[] reserve = (byte[])_trigFromPLC.Reserve.Clone();
+                                reserve[6] = (byte)(reserve[6] + (byte)i);
+                                CurrStackTrig_Callback?.Invoke(null, new TargetInfoArgs(i, ReceiveFromPLCEvent.CurrStackTrig, array, reserve));
                             }
-                            // array is worked out again from the unchanged current ID, so every
-                            // node after the first gets the ID lowered by one.
+                            // Each node after the first gets the previous node's ID lowered by one.
                             if (OrderTargetID)
                             {
-                                array = DecreaseByteArray(_trigFromPLC.TargetID_CurrStack);
+                                array = DecreaseByteArray(array);
                             }
                         }
                     }
@@ -330,14 +331,14 @@ namespace Zallavo.MCD.Communication
         /// <summary>
         /// The result is always bytesSize long. Short input leaves zero bytes at the end, and pairs
         /// beyond bytesSize are ignored. For example, "31 32 33" with size 10 gives 31 32 33 and
-        /// then seven zero bytes.
+        /// then seven zero bytes. A lone last digit takes 0 as its second digit, so "3" gives 30.
         /// </summary>
         private static byte[] strToToHexByte(string hexString, int bytesSize)
         {
             hexString = hexString.Replace(" ", "");
             if (hexString.Length % 2 != 0)
             {
-                hexString += " ";
+                hexString += "0";
             }
             byte[] array = new byte[bytesSize];
             for (int i = 0; i < hexString.Length / 2; i++)

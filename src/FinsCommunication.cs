@@ -27,7 +27,7 @@ namespace Zallavo.MCD.Communication
         /// <summary>
         /// 循环控制接收线程的标志位
         /// </summary>
-        bool _recvLoop = false;
+        volatile bool _recvLoop = false;
         /// <summary>
         /// Fins的UDP/TCP对象
         /// </summary>
@@ -199,10 +199,9 @@ namespace Zallavo.MCD.Communication
                 InspectionGroupMemory[nodeIndex].ResultMemory.TRG_CurrStack = res;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetID = targetIdAry;
                 InspectionGroupMemory[nodeIndex].ResultMemory.TargetResult = targetResult;
-                // The reserve arrays are cleared before packing, so their bytes come from however
-                // StructToBytes treats a null array.
-                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = null;
-                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = null;
+                // The reserve arrays are cleared before packing, so the reserve bytes go out as zeros.
+                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve = new byte[6];
+                InspectionGroupMemory[nodeIndex].ResultMemory.Reserve1 = new byte[54];
                 byte[] dataBytes = Memcpy.StructToBytes(InspectionGroupMemory[nodeIndex].ResultMemory, _resultByteLen);
                 UInt16 resultAddr = (UInt16)(Setting.FinsTrigAddrs[nodeIndex].ResultAddr);//plc addr
                 _baseFins.UpdateDataWrite(resultAddr, (ushort)(_resultByteLen / 2), dataBytes);
@@ -235,6 +234,11 @@ namespace Zallavo.MCD.Communication
         /// <returns>是否连接成功</returns>
         public bool Connect(string ipPLC, int portPLC, string ipLocal, int PortLocal)
         {
+            // A poll thread still ending after Close is awaited first, so it cannot close the new link.
+            if (!_recvLoop && _recvThread != null)
+            {
+                _recvThread.Join();
+            }
             // A successful socket connect is not enough: a read of station 0's valid block must
             // also succeed before the link counts as connected.
             if (_baseFins.Connect(ipPLC, portPLC, ipLocal, PortLocal))
@@ -253,6 +257,7 @@ namespace Zallavo.MCD.Communication
                 }
                 else
                 {
+                    _baseFins.Close();
                     return false;
                 }
             }
@@ -267,7 +272,7 @@ namespace Zallavo.MCD.Communication
         public void Close()
         {
             // Only asks the poll thread to stop; the socket is closed and Connected cleared by
-            // that thread on its next pass.
+            // that thread on its next pass, and a later Connect waits for that.
             _recvLoop = false;
         }
 
@@ -297,6 +302,7 @@ namespace Zallavo.MCD.Communication
             {
                 _recvLoop = true;
                 _recvThread = new System.Threading.Thread(TcpRecvThread);
+                _recvThread.IsBackground = true;
                 _recvThread.Start();
             }
         }
@@ -340,6 +346,11 @@ namespace Zallavo.MCD.Communication
                 {
                     addr = (UInt16)(Setting.FinsTrigAddrs[i].ValidTrigAddr);
                     buffer = _baseFins.UpdateDataRead(addr, (ushort)(_validTrigByteLen / 2), out bRead);
+                    if (!bRead)
+                    {
+                        Failure_Callback?.Invoke(null, new TargetInfoArgs(i, ReceiveFromPLCEvent.CommunicationError,""));//通信失败
+                        continue;
+                    }
                     InspectionGroupMemory[i].ValidMemory = (ValidTrigFromPLC)Memcpy.ByteToStruct(buffer, typeof(ValidTrigFromPLC));
                     // A set valid flag raises its event and skips the trigger read for this
                     // station on this pass.

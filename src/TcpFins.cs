@@ -327,6 +327,9 @@ namespace Zallavo.MCD.Communication
                     {
                         return false;
                     }
+                    // A read of 0 bytes means the controller closed the connection.
+                    if (count == 0)
+                        return false;
 
                     // This only checks a single chunk, not the running total against the buffer;
                     // an overflow is caught below and returns false.

@@ -83,9 +83,9 @@ namespace Zallavo.MCD.Communication
                 {
                     return false;
                 }
-                // Unlike TcpFins, the end code is not checked here, so a reply with an error code
-                // still counts as success.
-                if (!readAFrame(ref Count))
+                // Byte 12 is the first end-code byte of the reply; any nonzero value fails the read,
+                // as in TcpFins.
+                if (!readAFrame(ref Count) || _recvData[12] != 0)
                 {
                     return false;
                 }
@@ -143,7 +143,7 @@ namespace Zallavo.MCD.Communication
             {
                 return false;
             }
-            if (!readAFrame(ref FrameLen))
+            if (!readAFrame(ref FrameLen) || _recvData[12] != 0)
             {
                 return false;
             }

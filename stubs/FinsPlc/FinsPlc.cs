@@ -86,6 +86,11 @@ namespace FinsPlc
             {
                 endCode = 0x1101;
             }
+            else if (address + count > _dm.Length)
+            {
+                // Address range exceeded.
+                endCode = 0x1103;
+            }
             else if (command == 0x0101)
             {
                 data = bits ? ReadBits(address, bit, count) : WordsToBytes(ReadWords(address, count));

@@ -9,15 +9,23 @@ namespace Zallavo.MCD.Communication.Tests
 {
     public class CIPCommunicationTests
     {
+        /// <summary>
+        /// A link to a controller whose valid flags are clear. The test plays the controller through
+        /// the same component the link uses.
+        /// </summary>
+        private static ICommunication Link(CommunicationSetting setting, NXCompolet plc)
+        {
+            plc.WriteRawData("Valid1", new byte[2]);
+            plc.WriteRawData("Valid2", new byte[2]);
+            return CIPCommunication.GetInstance(setting, plc);
+        }
+
         [Fact]
         public void TriggerIsReportedOnceAndAnswersLandInTheNamedVariables()
         {
             CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(CommunicationSettingTests.NewFile());
-            // The test plays the controller through the same component the link uses.
             NXCompolet plc = new NXCompolet();
-            plc.WriteRawData("Valid1", new byte[2]);
-            plc.WriteRawData("Valid2", new byte[2]);
-            ICommunication link = CIPCommunication.GetInstance(setting, plc);
+            ICommunication link = Link(setting, plc);
             BlockingCollection<TargetInfoArgs> triggers = new BlockingCollection<TargetInfoArgs>();
             link.CurrStackTrig_Callback += (s, e) => triggers.Add(e);
 
@@ -47,10 +55,35 @@ namespace Zallavo.MCD.Communication.Tests
             Assert.Equal(1, result[0]);
             Assert.Equal(id, result.Skip(1).Take(10));
             Assert.Equal(2, result[11]);
+            Assert.All(result.Skip(12), b => Assert.Equal(0, b));
 
             link.Close();
             Assert.True(SpinWait.SpinUntil(() => !link.Connected, 3000));
             Assert.False(plc.IsConnected);
+        }
+
+        [Fact]
+        public void ConnectRightAfterClosePollsOnce()
+        {
+            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(CommunicationSettingTests.NewFile());
+            NXCompolet plc = new NXCompolet();
+            ICommunication link = Link(setting, plc);
+            BlockingCollection<TargetInfoArgs> triggers = new BlockingCollection<TargetInfoArgs>();
+            // A slow handler keeps the trigger set while it runs, as the trigger is cleared after it.
+            link.CurrStackTrig_Callback += (s, e) => { triggers.Add(e); Thread.Sleep(300); };
+
+            Assert.True(link.Connect(setting.PLCIP, setting.PLCPort, setting.LocalIP, setting.LocalPort));
+            link.Close();
+            Assert.True(link.Connect(setting.PLCIP, setting.PLCPort, setting.LocalIP, setting.LocalPort));
+            byte[] trig = new byte[72];
+            trig[0] = 1;
+            plc.WriteRawData("Trig1", trig);
+
+            TargetInfoArgs args;
+            Assert.True(triggers.TryTake(out args, 3000));
+            Assert.False(triggers.TryTake(out args, 1000));
+            Assert.True(plc.IsConnected);
+            link.Close();
         }
     }
 }

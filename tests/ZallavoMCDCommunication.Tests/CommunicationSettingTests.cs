@@ -51,15 +51,28 @@ namespace Zallavo.MCD.Communication.Tests
         }
 
         [Fact]
-        public void FileThatIsNotXmlIsReplacedByTheDefaults()
+        public void FileThatIsNotXmlIsReportedAndKept()
         {
             string file = NewFile();
             File.WriteAllText(file, "not xml");
 
-            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(file);
+            Assert.Throws<InvalidDataException>(() => CommunicationSetting.GetInstanceByFile(file));
 
-            Assert.Equal(9602, setting.LocalPort);
-            Assert.Equal(9602, SerializeXml<CommunicationSetting>.ReadXML(file).LocalPort);
+            Assert.Equal("not xml", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void EditsToACloneLeaveTheStationsOfTheOriginal()
+        {
+            CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(NewFile());
+
+            CommunicationSetting clone = (CommunicationSetting)setting.Clone();
+            clone.FinsTrigAddrs[0].TrigAddr = 1234;
+            clone.CIPTrigTags[0].TrigTag = "A1_Trig";
+
+            Assert.Equal(1234, clone.FinsTrigAddrs[0].TrigAddr);
+            Assert.Equal(2500, setting.FinsTrigAddrs[0].TrigAddr);
+            Assert.Equal("Trig1", setting.CIPTrigTags[0].TrigTag);
         }
     }
 }

@@ -12,6 +12,7 @@ namespace Zallavo.MCD.Communication.Tests
         public void OperatorWindowDrivesTheSimulatedLink()
         {
             CommunicationSetting setting = CommunicationSetting.GetInstanceByFile(CommunicationSettingTests.NewFile());
+            CommunicationSetting.InspectionNodeCount = 3;
             ICommunication link = null;
             WindowsFormsSynchronizationContext ui = null;
             ManualResetEventSlim ready = new ManualResetEventSlim();
@@ -39,17 +40,23 @@ namespace Zallavo.MCD.Communication.Tests
                 window.numCV1Time.Value = 0;
                 window.numPhotoTime.Value = 0;
                 window.txtCurrStackID.Text = "30 30 30 30 30 30 30 30 31 39";
+                // An odd number of hex digits, as while the operator is still typing.
+                window.txtCurrStackExtInfo.Text = "00 00 00 00 00 00 5";
+                window.chkOrderTargetID.Checked = true;
                 window.btnTrigger.PerformClick();
             }, null);
 
+            // Each station gets the next lower ID and the extra info's last byte plus its index.
+            TargetInfoArgs[] all = new TargetInfoArgs[3];
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(triggers.TryTake(out all[i], 3000));
+                Assert.Equal(i, all[i].FinsNodeIndex);
+            }
+            Assert.Equal(new[] { "0000000019", "0000000018", "0000000017" }, all.Select(a => a.TargetIDStr));
+            Assert.Equal(new byte[] { 0x50, 0x51, 0x52 }, all.Select(a => a.TargetExtInfoAry[6]));
+            byte[] id = all[1].TargetIDAry;
             TargetInfoArgs args;
-            Assert.True(triggers.TryTake(out args, 3000));
-            Assert.Equal(0, args.FinsNodeIndex);
-            Assert.Equal("0000000019", args.TargetIDStr);
-            Assert.True(triggers.TryTake(out args, 3000));
-            Assert.Equal(1, args.FinsNodeIndex);
-            Assert.Equal("0000000019", args.TargetIDStr);
-            byte[] id = args.TargetIDAry;
             Assert.False(triggers.TryTake(out args, 300));
             Assert.True(SpinWait.SpinUntil(() => UiText(ui, () => window.txtCurrStackID.Text) == "30 30 30 30 30 30 30 30 32 30", 3000));
 
