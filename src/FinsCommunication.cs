@@ -157,12 +157,10 @@ namespace Zallavo.MCD.Communication
 
             // Only the last octet of each address is used as a node number, so both addresses must
             // be dotted IPv4 text or Split and Convert throw.
-            byte pcNode = Convert.ToByte(communicationSetting.PLCIP.Split('.')[3]);
-            byte finsNode = Convert.ToByte(communicationSetting.LocalIP.Split('.')[3]);
+            byte finsNode = Convert.ToByte(communicationSetting.PLCIP.Split('.')[3]);
+            byte pcNode = Convert.ToByte(communicationSetting.LocalIP.Split('.')[3]);
 
-            // The PLC octet is passed in the constructor's finsNode slot and the local octet in
-            // its pcNode slot.
-            return new FinsCommunication(pcNode, finsNode, communicationSetting);
+            return new FinsCommunication(finsNode, pcNode, communicationSetting);
         }
         #endregion
 

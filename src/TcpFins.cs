@@ -25,13 +25,13 @@ namespace Zallavo.MCD.Communication
         private TcpClient _tcpClient = null;
 
         /// <summary>
-        /// The two node arguments land in the opposite fields; Connect overwrites both with the
-        /// node numbers returned by the handshake.
+        /// The controller is the server and the PC the client; Connect overwrites both node
+        /// numbers with the ones returned by the handshake.
         /// </summary>
-        public TcpFins(byte FinsNode, byte ServerNode)
+        public TcpFins(byte finsNode, byte pcNode)
         {
-            _serverNode = (byte)FinsNode;
-            _clientNode = (byte)ServerNode;
+            _serverNode = finsNode;
+            _clientNode = pcNode;
         }
 
         public override bool Connect(string ipAddrRemote, int portRemote, string ipAddrLocal = null, int portLocal = 0)
@@ -294,10 +294,10 @@ namespace Zallavo.MCD.Communication
             _sendData[17] = 0x00;
             _sendData[18] = 0x02;
             _sendData[19] = 0x00;
-            _sendData[20] = (byte)_serverNode;
+            _sendData[20] = _serverNode;
             _sendData[21] = 0x00;
             _sendData[22] = 0x00;
-            _sendData[23] = (byte)_clientNode;
+            _sendData[23] = _clientNode;
             _sendData[24] = 0x00;
             _sendData[25] = 0xff;
         }

@@ -21,13 +21,13 @@ namespace Zallavo.MCD.Communication
         private IPEndPoint _ipEPLocal = null;
 
         /// <summary>
-        /// Node arguments are stored swapped, as in TcpFins; here they are never replaced, so
-        /// callers pass them in that order.
+        /// The controller is the server and the PC the client, as in TcpFins; here the node numbers
+        /// are never replaced.
         /// </summary>
-        public UdpFins(byte FinsNode, byte ServerNode)
+        public UdpFins(byte finsNode, byte pcNode)
         {
-            _serverNode = (byte)FinsNode;
-            _clientNode = (byte)ServerNode;
+            _serverNode = finsNode;
+            _clientNode = pcNode;
         }
 
         public override bool Connect(string ipAddrRemote, int portRemote, string ipAddrLocal, int portLocal)
@@ -157,10 +157,10 @@ namespace Zallavo.MCD.Communication
             _sendData[1] = 0x00;
             _sendData[2] = 0x02;
             _sendData[3] = 0x00;
-            _sendData[4] = (byte)_serverNode;
+            _sendData[4] = _serverNode;
             _sendData[5] = 0x00;
             _sendData[6] = 0x00;
-            _sendData[7] = (byte)_clientNode;
+            _sendData[7] = _clientNode;
             _sendData[8] = 0x00;
             _sendData[9] = 0xff;
         }
