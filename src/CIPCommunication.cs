@@ -278,7 +278,7 @@ namespace Zallavo.MCD.Communication
             if (!_recvLoop)
             {
                 _recvLoop = true;
-                _recvThread = new System.Threading.Thread(TcpRecvThread);
+                _recvThread = new System.Threading.Thread(RecvThread);
                 _recvThread.IsBackground = true;
                 _recvThread.Start();
             }
@@ -287,7 +287,7 @@ namespace Zallavo.MCD.Communication
         /// <summary>
         /// 通讯接收线程
         /// </summary>
-        private void TcpRecvThread()
+        private void RecvThread()
         {
             // Poll loop about every 3 ms: reads each station's valid and trigger tags and reports
             // set triggers.

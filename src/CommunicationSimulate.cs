@@ -220,7 +220,7 @@ namespace Zallavo.MCD.Communication
             if (!_recvLoop)
             {
                 _recvLoop = true;
-                _recvThread = new Thread(tcpRecvThread);
+                _recvThread = new Thread(recvThread);
                 _recvThread.IsBackground = true;
                 _recvThread.Start();
             }
@@ -228,7 +228,7 @@ namespace Zallavo.MCD.Communication
 
         private TrigFromPLC _trigFromPLC = default(TrigFromPLC);
 
-        private void tcpRecvThread()
+        private void recvThread()
         {
             while (true)
             {
@@ -257,8 +257,8 @@ namespace Zallavo.MCD.Communication
                     Thread.Sleep(CV1Time);
                     // The IDs are rebuilt from the text fields on every cycle: a 10-byte target ID
                     // and 7 bytes of extra info.
-                    _trigFromPLC.TargetID_CurrStack = strToToHexByte(CurrStackIDStr, 10);
-                    _trigFromPLC.Reserve = strToToHexByte(CurrStackExtInfoStr, 7);
+                    _trigFromPLC.TargetID_CurrStack = strToHexByte(CurrStackIDStr, 10);
+                    _trigFromPLC.Reserve = strToHexByte(CurrStackExtInfoStr, 7);
                     if (CameraTypeIndex == -1)
                     {
                         byte[] array = _trigFromPLC.TargetID_CurrStack;
@@ -333,7 +333,7 @@ namespace Zallavo.MCD.Communication
         /// beyond bytesSize are ignored. For example, "31 32 33" with size 10 gives 31 32 33 and
         /// then seven zero bytes. A lone last digit takes 0 as its second digit, so "3" gives 30.
         /// </summary>
-        private static byte[] strToToHexByte(string hexString, int bytesSize)
+        private static byte[] strToHexByte(string hexString, int bytesSize)
         {
             hexString = hexString.Replace(" ", "");
             if (hexString.Length % 2 != 0)

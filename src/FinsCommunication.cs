@@ -299,7 +299,7 @@ namespace Zallavo.MCD.Communication
             if (!_recvLoop)
             {
                 _recvLoop = true;
-                _recvThread = new System.Threading.Thread(TcpRecvThread);
+                _recvThread = new System.Threading.Thread(RecvThread);
                 _recvThread.IsBackground = true;
                 _recvThread.Start();
             }
@@ -308,7 +308,7 @@ namespace Zallavo.MCD.Communication
         /// <summary>
         /// 通讯接收线程
         /// </summary>
-        private void TcpRecvThread()
+        private void RecvThread()
         {
             // Poll loop: checks station 0 as a link probe, then each configured station's valid
             // flag and trigger block, about every 10 ms.
