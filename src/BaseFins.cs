@@ -31,18 +31,18 @@ namespace Zallavo.MCD.Communication
         {
             // Buffer is sized to the requested words, so a failed read returns zeros and the
             // caller must check readAFrame.
-            byte[] sendData = new byte[readLength * 2]; //主机侧忽略读取，则返回空
+            byte[] readData = new byte[readLength * 2]; //主机侧忽略读取，则返回空
 
             // One lock across reads and writes keeps request frames from interleaving on the
             // shared link.
             lock (_lockObj)
             {
-                readAFrame =  ReadMemoryArea(FinsArea.Word_DM, readStart, readLength, ref sendData);
+                readAFrame =  ReadMemoryArea(FinsArea.Word_DM, readStart, readLength, ref readData);
             }
             // The controller sends words high byte first; swapping each pair gives the
             // little-endian layout the structs are marshalled from.
-            Swap16(sendData);
-            return sendData;
+            Swap16(readData);
+            return readData;
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace Zallavo.MCD.Communication
 
             _cameraTrigByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].TrigMemory));
             _validTrigByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].ValidMemory));
-            _transportToByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].TransportMemory)); ;
+            _transportToByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].TransportMemory));
             _resultByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].ResultMemory));
             _softStatusByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].SoftStatusMemory));
 
@@ -387,13 +387,13 @@ namespace Zallavo.MCD.Communication
         {
             if (obj is Array)
             {
-                Array obj1 = obj as Array;
-                byte[] list1 = new byte[obj1.Length];
-                for (int i = 0; i < list1.Length; i++)
+                Array array = obj as Array;
+                byte[] bytes = new byte[array.Length];
+                for (int i = 0; i < bytes.Length; i++)
                 {
-                    list1[i] = Convert.ToByte(obj1.GetValue(i));
+                    bytes[i] = Convert.ToByte(array.GetValue(i));
                 }
-                return list1;
+                return bytes;
             }
             else
             {

@@ -215,7 +215,7 @@ namespace Zallavo.MCD.Communication
                 if (File.Exists(settingFile))
                 {
                     //读取本地xml配置
-                    communicationSetting = (CommunicationSetting)SerializeXml<CommunicationSetting>.ReadXML(settingFile);
+                    communicationSetting = SerializeXml<CommunicationSetting>.ReadXML(settingFile);
                 }
             }
             catch (Exception ex)

@@ -270,7 +270,7 @@ namespace Zallavo.MCD.Communication
                                 // added to the base byte: with a base of 5, nodes 0, 1 and 2 get 5,
                                 // 6 and 7.
                                 byte[] reserve = (byte[])_trigFromPLC.Reserve.Clone();
-                                reserve[6] = (byte)(reserve[6] + (byte)i);
+                                reserve[6] = (byte)(reserve[6] + i);
                                 CurrStackTrig_Callback?.Invoke(null, new TargetInfoArgs(i, ReceiveFromPLCEvent.CurrStackTrig, array, reserve));
                             }
                             // Each node after the first gets the previous node's ID lowered by one.
@@ -284,7 +284,7 @@ namespace Zallavo.MCD.Communication
                     {
                         if (CurrStackCanTrig)
                         {
-                            _trigFromPLC.Reserve[6] = (byte)(_trigFromPLC.Reserve[6] + (byte)CameraTypeIndex);
+                            _trigFromPLC.Reserve[6] = (byte)(_trigFromPLC.Reserve[6] + CameraTypeIndex);
                             CurrStackTrig_Callback?.Invoke(null, new TargetInfoArgs(CameraTypeIndex, ReceiveFromPLCEvent.CurrStackTrig, _trigFromPLC.TargetID_CurrStack, _trigFromPLC.Reserve));
                         }
                     }
@@ -299,7 +299,7 @@ namespace Zallavo.MCD.Communication
                             // The advanced ID goes only to the text box; the next cycle picks it
                             // up through CurrStackIDStr.
                             byte[] array2 = IncreaseByteArray(_trigFromPLC.TargetID_CurrStack);
-                            _window.txtCurrStackID.Text = BytesToString(array2).TrimEnd(Array.Empty<char>());
+                            _window.txtCurrStackID.Text = BytesToString(array2).TrimEnd();
                         }
                         _window.lblCount.Text = TriggerCount.ToString();
                     }));
@@ -310,8 +310,7 @@ namespace Zallavo.MCD.Communication
 
         public static string ByteToString(byte InByte)
         {
-            string text = $"{InByte:X2} ";
-            return text;
+            return $"{InByte:X2} ";
         }
 
         public static string BytesToString(byte[] InBytes)
@@ -319,8 +318,7 @@ namespace Zallavo.MCD.Communication
             string text = "";
             if (InBytes != null)
             {
-                byte[] array = InBytes;
-                foreach (byte inByte in array)
+                foreach (byte inByte in InBytes)
                 {
                     text += $"{inByte:X2} ";
                 }
@@ -364,16 +362,16 @@ namespace Zallavo.MCD.Communication
             {
                 array[i] = by[i];
             }
-            for (int num = array.Length - 1; num >= 0; num--)
+            for (int index = array.Length - 1; index >= 0; index--)
             {
-                if (array[num] >= 48 && array[num] <= 56)
+                if (array[index] >= 48 && array[index] <= 56)
                 {
-                    array[num] = (byte)(array[num] + 1);
+                    array[index] = (byte)(array[index] + 1);
                     break;
                 }
-                if (array[num] == 57)
+                if (array[index] == 57)
                 {
-                    array[num] = 48;
+                    array[index] = 48;
                 }
             }
             return array;
@@ -390,16 +388,16 @@ namespace Zallavo.MCD.Communication
             {
                 array[i] = by[i];
             }
-            for (int num = array.Length - 1; num >= 0; num--)
+            for (int index = array.Length - 1; index >= 0; index--)
             {
-                if (array[num] >= 49 && array[num] <= 57)
+                if (array[index] >= 49 && array[index] <= 57)
                 {
-                    array[num] = (byte)(array[num] - 1);
+                    array[index] = (byte)(array[index] - 1);
                     break;
                 }
-                if (array[num] == 48)
+                if (array[index] == 48)
                 {
-                    array[num] = 57;
+                    array[index] = 57;
                 }
             }
             return array;

@@ -124,7 +124,7 @@ namespace Zallavo.MCD.Communication
             // below sends these many bytes, halved into 16-bit words.
             _cameraTrigByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].TrigMemory));
             _validTrigByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].ValidMemory));
-            _transportToByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].TransportMemory)); ;
+            _transportToByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].TransportMemory));
             _resultByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(InspectionGroupMemory[0].ResultMemory));
             _softStatusByteLen = Convert.ToUInt16(System.Runtime.InteropServices.Marshal.SizeOf(_softStatusToPLC));
 
@@ -243,7 +243,7 @@ namespace Zallavo.MCD.Communication
             {
                 bool bRead;
                 UInt16 addr = (UInt16)(Setting.FinsTrigAddrs[0].ValidTrigAddr);
-                byte[] buffer = _baseFins.UpdateDataRead(addr, (ushort)(_validTrigByteLen / 2), out bRead);
+                _baseFins.UpdateDataRead(addr, (ushort)(_validTrigByteLen / 2), out bRead);
                 if (bRead)
                 {
                     bConnected = true;

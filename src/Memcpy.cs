@@ -61,9 +61,7 @@ namespace Zallavo.MCD.Communication
 
             Marshal.FreeHGlobal(buffer);
 
-            byte ret = rawDatas[0];
-
-            return ret;
+            return rawDatas[0];
         }
     }
 }

@@ -149,7 +149,6 @@ namespace Zallavo.MCD.Communication
         }
         protected override bool ReadMemoryArea(FinsArea finsArea, ushort startAdd, ushort Length, ref byte[] data)
         {
-            int FrameLen = 0;
             try
             {
                 int Count = 0;
@@ -185,7 +184,6 @@ namespace Zallavo.MCD.Communication
                     return false;
                 }
 
-                FrameLen = Count;
                 // The reply payload starts at byte 30, so Count - 30 bytes are copied; data must
                 // be large enough or the copy throws and false is returned.
                 for (int i = 0; i < Count - 30; i++)

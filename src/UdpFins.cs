@@ -60,7 +60,6 @@ namespace Zallavo.MCD.Communication
 
         protected override bool ReadMemoryArea(FinsArea finsArea, ushort startAdd, ushort Length, ref byte[] data)
         {
-            int FrameLen = 0;
             try
             {
                 int Count = 0;
@@ -90,7 +89,6 @@ namespace Zallavo.MCD.Communication
                     return false;
                 }
 
-                FrameLen = Count;
                 // Reply data begins after the 10-byte header, the 2-byte command and the 2-byte
                 // end code, hence offset 14.
                 for (int i = 0; i < Count - 14; i++)
