@@ -311,7 +311,7 @@ namespace Zallavo.MCD.Communication
             int ReceiveLen = 2100;
             int NeedReadLen = 0;
             int readCounter = 0;
-            byte[] _recvData1 = new byte[2100];
+            byte[] chunk = new byte[2100];
             bool ret = false;
             try
             {
@@ -319,7 +319,7 @@ namespace Zallavo.MCD.Communication
                 {
                     try
                     {
-                        count = _stream.Read(_recvData1, 0, ReceiveLen);
+                        count = _stream.Read(chunk, 0, ReceiveLen);
                     }
                     catch
                     {
@@ -335,7 +335,7 @@ namespace Zallavo.MCD.Communication
                         return false;
                     for (int i = 0; i < count; i++)
                     {
-                        _recvData[TotalReadBytes + i] = _recvData1[i];
+                        _recvData[TotalReadBytes + i] = chunk[i];
                     }
 
                     TotalReadBytes += count;

@@ -165,18 +165,17 @@ namespace Zallavo.MCD.Communication
 
         private bool readAFrame(ref int FrameLen)
         {
-            byte[] data1 = new byte[2100];
+            byte[] datagram;
             try
             {
-                // Receive replaces the preallocated buffer; the remote endpoint is rewritten with
-                // the sender's address.
-                data1 = _udpClient.Receive(ref _ipEPRemote);
-                FrameLen = data1.Length;
+                // The remote endpoint is rewritten with the sender's address.
+                datagram = _udpClient.Receive(ref _ipEPRemote);
+                FrameLen = datagram.Length;
                 if (_recvData.Length < FrameLen)
                     return false;
                 for (int i = 0; i < FrameLen; i++)
                 {
-                    _recvData[i] = data1[i];
+                    _recvData[i] = datagram[i];
                 }
             }
             catch
